@@ -25,7 +25,11 @@ public class Host
         EngineHost.AddScene("Level2", () => BuildLevel("Title"));
     }
 
-    public void Start(int scene = 0) => EngineHost.Start(scene);
+    public void Start(int scene = 0)
+    {
+        EngineHost.Start(scene);
+        EngineHost.Step();
+    }
 
     static AudioClip Clip(string name, float length = 0.5f) => new AudioClip(name, length);
 

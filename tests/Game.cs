@@ -14,6 +14,7 @@ public class Game : IDisposable
 
     public Game(int scene = 0)
     {
+        Directory.CreateDirectory(folder);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
         EngineHost.Reset();
         var tasks = (System.Collections.IList)typeof(GameController).GetField("asyncFuncs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
