@@ -238,7 +238,8 @@ public class Host
         var pauseRoot = Ui("Pause Root", canvas).transform;
         BuildMenu(hud, pauseRoot, true);
 
-        var player = Box("Player", null, Vector3.zero, new Vector3(0.8f, 2, 0.8f), "Player");
+        // Not at the origin: Zombie's first chase repath compares with a zero vector.
+        var player = Box("Player", null, new Vector3(0, 0, 0.1f), new Vector3(0.8f, 2, 0.8f), "Player");
         player.GetComponent<BoxCollider>().center = new Vector3(0, 1, 0);
         player.layer = PlayerLayer;
         player.AddComponent<AudioSource>();

@@ -44,7 +44,7 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		/// <summary>Host side: a clip that plays while parameter holds and sends events at its end.</summary>
-		public class Clip { public string parameter; public float length; public string[] events; public float time; }
+		[System.Serializable] public class Clip { public string parameter; public float length; public string[] events; public float time; }
 
 		public bool applyRootMotion;
 		public List<Clip> clips = new List<Clip>();
