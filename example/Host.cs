@@ -156,7 +156,7 @@ public class Host
         animator.AddClip("Taking Hit", 0.4f, "Taking Hit");
         animator.AddClip("Attack", 1f, "Attack Hit", "Attack");
         var zombie = go.GetComponent<Zombie>();
-        zombie.seeMask = 1 << 0 | 1 << PlayerLayer;
+        zombie.seeMask = 1 << 0 | 1 << PlayerLayer | 1 << EnemyLayer;
         var t = go.transform;
         var head = Part(t, "Head", new Vector3(0, 1.75f, 0), 2, true);
         var leftArm = Part(t, "Left Arm", new Vector3(-0.4f, 1.3f, 0), 0.5f, true);

@@ -76,6 +76,27 @@ public class ZombieTests
     }
 
     [Fact]
+    public void ANearZombieSeesThePlayerAndAShotOneAlarmsItsNeighbour()
+    {
+        using var game = new Game(1);
+        var zombies = Spawner.GetZombies();
+        for (int i = 0; i < zombies.Count; i++) zombies[i].transform.position = new Vector3(-25, 0, 40 - i * 10);
+        zombies[0].transform.position = new Vector3(0, 0, 8);
+        zombies[1].transform.position = new Vector3(0, 0, 11);
+        zombies[2].transform.position = new Vector3(4, 0, 30);
+        zombies[3].transform.position = new Vector3(4, 0, 34);
+        game.Frames(3 * 60);
+        Assert.True(zombies[0].IsAggressive());
+        Assert.False(zombies[1].IsAggressive());
+        Assert.False(zombies[3].IsAggressive());
+        var torso = Part(zombies[2], "Torso");
+        zombies[2].DoDamage(torso, 10, torso.position, Vector3.up);
+        game.Frames(2 * 60);
+        Assert.True(zombies[3].IsAggressive());
+        Assert.False(zombies[4].IsAggressive());
+    }
+
+    [Fact]
     public void ThePlayerDiesAtZeroHealthAndTheMenuOpens()
     {
         using var game = new Game(1);
@@ -91,9 +112,15 @@ public class ZombieTests
     }
 
     [Fact]
-    public void SpawnedZombiesKeepOutOfSafeZones()
+    public void SpawnedZombiesKeepOutOfSafeZonesAndOnlyNearOnesStayActive()
     {
         using var game = new Game(1);
+        var far = Place(new Vector3(25, 0, 44));
+        game.Frames(20);
+        Assert.False(far.gameObject.activeSelf);
+        far.transform.position = new Vector3(0, 0, 20);
+        game.Frames(20);
+        Assert.True(far.gameObject.activeSelf);
         var zone = GameObject.FindGameObjectsWithTag("SafeZone")[0];
         zone.transform.position = new Vector3(0, 0, 20);
         zone.transform.localScale = new Vector3(14, 4, 30);
