@@ -75,7 +75,6 @@ namespace UnityEngine
 		internal static void Step()
 		{
 			Time.time += Time.deltaTime;
-			Time.unscaledTime += Time.unscaledDeltaTime;
 			List<MonoBehaviour> starting;
 			while ((starting = Running().Where(m => m.awake && !m.started).ToList()).Count > 0)
 				foreach (var mb in starting)
@@ -146,7 +145,7 @@ namespace UnityEngine
 			Engine.quit = false;
 			Engine.activeScene = Engine.pendingScene = -1;
 			Input.axes.Clear(); Input.held.Clear(); Input.pressed.Clear();
-			Time.timeScale = 1; Time.time = Time.unscaledTime = 0;
+			Time.timeScale = 1; Time.time = 0;
 			AudioListener.pause = false; AudioListener.volume = 1;
 			SceneManager.sceneLoaded = null;
 		}
@@ -158,7 +157,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime => 1f / 60f;
 		public static float deltaTime => unscaledDeltaTime * timeScale;
 		public static float time { get; internal set; }
-		public static float unscaledTime { get; internal set; }
 	}
 
 	public enum KeyCode { None, E, R, Alpha1, Alpha2, Escape }
@@ -170,7 +168,6 @@ namespace UnityEngine
 		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
 		public static bool GetButton(string buttonName) => held.Contains(buttonName) || pressed.Contains(buttonName);
 		public static bool GetButtonDown(string buttonName) => pressed.Contains(buttonName);
-		public static bool GetKey(KeyCode key) => GetButton(key.ToString());
 		public static bool GetKeyDown(KeyCode key) => GetButtonDown(key.ToString());
 	}
 
@@ -185,7 +182,7 @@ namespace UnityEngine
 		public static void Quit() => Engine.quit = true;
 	}
 
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum CursorLockMode { None, Locked }
 
 	public static class Cursor
 	{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's physics, kept plain: colliders are boxes or spheres in world
+// Stand-in for the Unity engine's physics, kept plain: colliders are axis-aligned boxes in world
 // space (rotation ignored), rays and overlaps test them, and a collider that starts to overlap a
 // trigger sends OnTriggerEnter to both objects.
 using System;
@@ -37,7 +37,6 @@ namespace UnityEngine
 		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 		internal virtual Vector3 LocalCenter => Vector3.zero;
 		internal virtual Vector3 LocalSize => Vector3.one;
-		internal virtual bool IsSphere => false;
 		public Bounds bounds => new Bounds(transform.TransformPoint(LocalCenter), Renderer.Abs(Vector3.Scale(transform.lossyScale, LocalSize)));
 	}
 
@@ -55,15 +54,6 @@ namespace UnityEngine
 		public float radius = 0.5f, height = 2f;
 		internal override Vector3 LocalCenter => center;
 		internal override Vector3 LocalSize => new Vector3(radius * 2, height, radius * 2);
-	}
-
-	public class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		internal override Vector3 LocalCenter => center;
-		internal override Vector3 LocalSize => Vector3.one * radius * 2;
-		internal override bool IsSphere => true;
 	}
 
 	public struct RaycastHit
@@ -100,13 +90,6 @@ namespace UnityEngine
 		static bool Intersect(Collider c, Vector3 o, Vector3 d, out float t, out Vector3 normal)
 		{
 			var b = c.bounds;
-			if (c.IsSphere)
-			{
-				float r = b.extents.x, bq = Vector3.Dot(o - b.center, d), cq = (o - b.center).sqrMagnitude - r * r, disc = bq * bq - cq;
-				t = disc < 0 ? -1 : -bq - MathF.Sqrt(disc);
-				normal = (o + d * t - b.center).normalized;
-				return disc >= 0;
-			}
 			float near = float.NegativeInfinity, far = float.PositiveInfinity;
 			int axis = 0;
 			float[] oo = { o.x, o.y, o.z }, dd = { d.x, d.y, d.z }, lo = { b.min.x, b.min.y, b.min.z }, hi = { b.max.x, b.max.y, b.max.z };
