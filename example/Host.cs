@@ -62,7 +62,11 @@ public class Host
         var prompt = Ui("Quit Prompt", canvas, typeof(Image)).transform;
         Buttons(prompt, "Yes Button", "No Button");
         if (inGame) Buttons(prompt, "Menu Button");
+    }
 
+    // Built before the menu canvas, so Options.Start applies the kept prefs before MainMenu hides the panel.
+    static void BuildOptions()
+    {
         var options = Ui("Options", null, typeof(Options), typeof(DragWindow), typeof(Image)).transform;
         Ui("Graphics Dropdown", options, typeof(Dropdown));
         Ui("Sound Volume Slider", options, typeof(Slider));
@@ -73,6 +77,7 @@ public class Host
     static void BuildTitle()
     {
         Make("EventSystem", null, Vector3.zero, typeof(EventSystem));
+        BuildOptions();
         var canvas = Ui("Main Menu", null, typeof(MainMenu), typeof(AudioSource)).transform;
         var uiRoot = Ui("UI Root", canvas).transform;
         BuildMenu(uiRoot, uiRoot, false);
@@ -231,6 +236,7 @@ public class Host
         safe.tag = "SafeZone";
         safe.transform.localScale = new Vector3(16, 4, 16);
 
+        BuildOptions();
         var canvas = Ui("Menu", null, typeof(MainMenu)).transform;
         var hud = Ui("UI Root", canvas).transform;
         Ui("Crosshair", hud, typeof(Image));

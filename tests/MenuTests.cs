@@ -61,6 +61,18 @@ public class MenuTests
     }
 
     [Fact]
+    public void KeptOptionsApplyWhenASceneStarts()
+    {
+        using var game = new Game();
+        PlayerPrefs.SetFloat("Options.MouseSensitivity", 2.5f);
+        PlayerPrefs.SetFloat("Options.SoundVolume", 0.4f);
+        game.Run("click Button Start");
+        game.Frames(1);
+        Assert.Equal(2.5f, Options.mouseSensitivity);
+        Assert.Equal(0.4f, AudioListener.volume);
+    }
+
+    [Fact]
     public void QuitOnTheTitleQuitsAtOnce()
     {
         using var game = new Game();

@@ -61,10 +61,9 @@ public class RuleTests
     {
         using var game = new Game();
         PlayerPrefs.SetFloat("Options.MouseSensitivity", 2);
+        game.Host.Start(0);
         game.Run("click Button Options");
-        game.Frames(1);
         Assert.Equal(2f, Game.Find("Mouse Sensitivity Slider").GetComponent<Slider>().value);
-        Assert.Equal(2f, Options.mouseSensitivity);
         game.Run("set Mouse Sensitivity Slider 0");
         Assert.Equal(0.1f, Options.mouseSensitivity);
     }
