@@ -24,6 +24,8 @@ public class Item : MonoBehaviour
     // Start is called before the first frame update
     public virtual void Start()
     {
+        // Looked up first: a removed item still gets this frame's Update.
+        playerController = FindObjectOfType<PlayerController>();
         // Random.Range with ints returns 0 to 100 inclusive. With itemChance 80, rolls 81 to 100
         // remove the item, so it survives 81 times in 101.
         if (canBeNull && Random.Range(0, 101) > itemChance)
@@ -31,7 +33,6 @@ public class Item : MonoBehaviour
             Destroy(gameObject);
             return;
         }
-        playerController = FindObjectOfType<PlayerController>();
 
         GetOutline(transform);
     }

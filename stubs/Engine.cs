@@ -63,7 +63,7 @@ namespace UnityEngine
 			}
 		}
 
-		static List<MonoBehaviour> Running() => objects.Where(o => o.activeInHierarchy && !o.transform.root.gameObject.dying && !o.dying)
+		static List<MonoBehaviour> Running() => objects.Where(o => o.activeInHierarchy)
 			.SelectMany(o => o.components.OfType<MonoBehaviour>()).Where(m => m.enabled).ToList();
 
 		static void Send(string message)
