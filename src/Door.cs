@@ -41,11 +41,11 @@ public class Door : MonoBehaviour
             if (openedIsRandom)
             {
                 opened = Random.Range(0, 2) == 1;
-                // An open door becomes a trigger and its obstacle stops carving the NavMesh, so
-                // players and agents can pass through.
-                collider.isTrigger = opened;
-                navMeshObstacle.enabled = !opened;
             }
+            // An open door becomes a trigger and its obstacle stops carving the NavMesh, so
+            // players and agents can pass through.
+            collider.isTrigger = opened;
+            navMeshObstacle.enabled = !opened;
         }
         else
             opened = false;

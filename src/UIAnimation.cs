@@ -91,8 +91,7 @@ public class UIAnimation : MonoBehaviour
     bool isPlaying;
     EventSystem Events;
     /// <summary>
-    /// Finish tolerances, compared against magnitudes rounded to one decimal: 2 units for position
-    /// and 0.1 for scale.
+    /// Finish tolerances on the distance to the target: 2 units for position and 0.1 for scale.
     /// </summary>
     float delta = 2;
     float scaleDelta = 0.1f;
@@ -193,12 +192,11 @@ public class UIAnimation : MonoBehaviour
                 transform.localScale = Vector3.Lerp(transform.localScale, currentAnimation.ScaleTo, currentAnimation.Speed * Time.unscaledDeltaTime * 30.0f);
             }
             AnimateImages(transform);
-            // Lerp only approaches the target, so completion uses a tolerance on distance from the
-            // origin: a target magnitude of 500.04 rounds to 500.0, and a position magnitude of
-            // 498.3 is within 2, so it finishes.
-            if (Mathf.Abs((float)System.Math.Round(transform.position.magnitude, 1) - (float)System.Math.Round(targetPosition.magnitude, 1)) <= delta)
+            // Lerp only approaches the target, so completion uses a tolerance on the distance to
+            // it: a position 1.7 units short of the target is within 2, so it finishes.
+            if (Vector3.Distance(transform.position, targetPosition) <= delta)
             {
-                if (Mathf.Abs((float)System.Math.Round(transform.localScale.magnitude, 1) - (float)System.Math.Round(currentAnimation.ScaleTo.magnitude, 1)) <= scaleDelta)
+                if (Vector3.Distance(transform.localScale, currentAnimation.ScaleTo) <= scaleDelta)
                 {
                     // Snap exactly to the end pose before any restore.
                     transform.position = targetPosition;
@@ -238,9 +236,9 @@ public class UIAnimation : MonoBehaviour
         }
     }
     /// <summary>
-    /// Switches the EventSystem off each frame, then steps the alpha of root, of Root and of each
-    /// direct child toward the target, and recurses into every child. Only alpha moves; RGB keeps
-    /// the graphic's current values.
+    /// Switches the EventSystem off each frame, then steps the alpha of root, of Root (on the first
+    /// call of the frame only) and of each direct child toward the target, and recurses into every
+    /// child. Only alpha moves; RGB keeps the graphic's current values.
     /// </summary>
     void AnimateImages(Transform root)
     {
@@ -280,7 +278,7 @@ public class UIAnimation : MonoBehaviour
         }
         // mem may still hold root's entry from above; it is replaced only when an entry for Root
         // is found.
-        if (Root != null && Root.GetComponent<Image>() != null)
+        if (root == transform && Root != null && Root.GetComponent<Image>() != null)
         {
             foreach (var item in imageMemory)
             {

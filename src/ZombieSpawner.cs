@@ -49,7 +49,7 @@ public class ZombieSpawner : MonoBehaviour
                 Vector3 point;
                 if (RandomPoint(transform.position, radius, out point))
                 {
-                    NavMesh.CalculatePath(playerController.transform.position, point, -1, navMeshPath);
+                    NavMesh.CalculatePath(playerController.GetGroundedPosition(), point, -1, navMeshPath);
                     if (navMeshPath.status == NavMeshPathStatus.PathComplete)
                     {
                         int n = Random.Range(0, zombies.Length);

@@ -213,5 +213,11 @@ public class PlayTests
         game.Frames(120);
         Assert.False(locked.IsOpened());
         Assert.Equal("Door Locked", locked.GetComponent<AudioSource>().clip.name);
+
+        door.opened = true;
+        var preset = Object.Instantiate(door.gameObject).GetComponent<Door>();
+        game.Frames(1);
+        Assert.True(preset.GetComponent<BoxCollider>().isTrigger);
+        Assert.False(preset.GetComponent<NavMeshObstacle>().enabled);
     }
 }

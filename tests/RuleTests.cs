@@ -87,6 +87,23 @@ public class RuleTests
     }
 
     [Fact]
+    public void UIAnimationRunsUntilNearItsTargetAndFadesRootOncePerFrame()
+    {
+        using var game = new Game();
+        var panel = Game.Find("Panel").GetComponent<UIAnimation>();
+        var backdrop = new GameObject("Backdrop", typeof(Image));
+        panel.Root = backdrop.transform;
+        panel.Refresh();
+        panel.transform.position = new Vector3(1000, 0, 0);
+        panel.Clips[1].AnimateFrom = new Vector3(0, -40, 0);
+        panel.Clips[1].AnimateTo = new Vector3(0, 40, 0);
+        panel.Animate("Close");
+        game.Frames(1);
+        Assert.True(panel.IsPlaying());
+        Assert.Equal(panel.GetComponent<Image>().color.a, backdrop.GetComponent<Image>().color.a);
+    }
+
+    [Fact]
     public void DragWindowFollowsThePointer()
     {
         using var game = new Game();

@@ -128,5 +128,7 @@ public class ZombieTests
         zone.transform.localScale = new Vector3(6, 4, 30);
         Assert.True(Spawner.Spawn() > 0);
         Assert.All(Spawner.GetZombies().Skip(5), z => Assert.False(zone.GetComponent<Renderer>().bounds.Contains(z.transform.position)));
+        Game.Player.transform.position += Vector3.up * 1.5f;
+        Assert.True(Spawner.Spawn() > 0);
     }
 }
