@@ -43,9 +43,9 @@ public class WeaponItem : Item
             GameObject prefab = null;
             for (int i = 0; i < weapons.Length; i++)
             {
-                // Only the first enabled weapon of the new weapon's class is replaced and its item
-                // prefab remembered.
-                if (w != null && weapons[i].weaponClass == w.weaponClass && weapons[i].enabled)
+                // Only the first other enabled weapon of the new weapon's class is replaced and its
+                // item prefab remembered.
+                if (w != null && weapons[i] != w && weapons[i].weaponClass == w.weaponClass && weapons[i].enabled)
                 {
                     prefab = weapons[i].itemPrefab;
                     weapons[i].enabled = false;

@@ -340,6 +340,8 @@ public class Zombie : MonoBehaviour
                 {
                     aggression = false;
                     reactionTimer = 0;
+                    // Cleared so the next chase repaths even if the player has not moved.
+                    lastPlayerPos = Vector3.zero;
 
                     if (animator.GetBool("Attack"))
                     {
