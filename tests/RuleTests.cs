@@ -84,22 +84,17 @@ public class RuleTests
         game.Frames(120);
         Assert.False(panel.GetComponent<UIAnimation>().IsPlaying());
         Assert.Equal(1f, panel.GetComponent<Image>().color.a);
-    }
 
-    [Fact]
-    public void UIAnimationRunsUntilNearItsTargetAndFadesRootOncePerFrame()
-    {
-        using var game = new Game();
-        var panel = Game.Find("Panel").GetComponent<UIAnimation>();
+        var animation = panel.GetComponent<UIAnimation>();
         var backdrop = new GameObject("Backdrop", typeof(Image));
-        panel.Root = backdrop.transform;
-        panel.Refresh();
+        animation.Root = backdrop.transform;
+        animation.Refresh();
         panel.transform.position = new Vector3(1000, 0, 0);
-        panel.Clips[1].AnimateFrom = new Vector3(0, -40, 0);
-        panel.Clips[1].AnimateTo = new Vector3(0, 40, 0);
-        panel.Animate("Close");
+        animation.Clips[1].AnimateFrom = new Vector3(0, -40, 0);
+        animation.Clips[1].AnimateTo = new Vector3(0, 40, 0);
+        animation.Animate("Close");
         game.Frames(1);
-        Assert.True(panel.IsPlaying());
+        Assert.True(animation.IsPlaying());
         Assert.Equal(panel.GetComponent<Image>().color.a, backdrop.GetComponent<Image>().color.a);
     }
 
