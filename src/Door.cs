@@ -73,11 +73,9 @@ public class Door : MonoBehaviour
 
         openDir = -1;
 
-        Vector3 dirNormalized = direction;
-
         // The sum of the components picks the side; for example (0.5, 0, -1) sums to -0.5, which
         // leaves openDir at -1.
-        if (dirNormalized.x + dirNormalized.y + dirNormalized.z > 0)
+        if (direction.x + direction.y + direction.z > 0)
             openDir = 1;
 
         isDoorOpening = true;
