@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 public class DamageIndicator : MonoBehaviour
 {
-    private Transform playerController;
+    private Transform playerTransform;
     private Vector3 target;
     private Image image;
 
@@ -23,7 +23,7 @@ public class DamageIndicator : MonoBehaviour
 
         // Yaw of the rotation from the stored direction to the player's forward, mapped into -180
         // to 180 and applied as the image's Z roll offset by 180.
-        float ang = Quaternion.FromToRotation(target, playerController.transform.forward).eulerAngles.y;
+        float ang = Quaternion.FromToRotation(target, playerTransform.transform.forward).eulerAngles.y;
         if (ang > 180) ang -= 360;
         Vector3 a = image.transform.eulerAngles;
         image.transform.rotation = Quaternion.Euler(a.x, a.y, ang - 180f);
@@ -41,12 +41,12 @@ public class DamageIndicator : MonoBehaviour
     }
 
     /// <summary>
-    /// Must run before the first Update, which reads playerController; stores the given transform's
+    /// Must run before the first Update, which reads playerTransform; stores the given transform's
     /// forward direction at call time, not its position.
     /// </summary>
     public void SetTarget(Transform value, Transform player)
     {
-        playerController = player;
+        playerTransform = player;
         target = value.forward;
         UpdateAngle();
     }
