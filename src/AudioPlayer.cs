@@ -10,12 +10,12 @@ using UnityEngine.SceneManagement;
 
 public class AudioPlayer : MonoBehaviour
 {
-    public UnityEngine.AudioClip[] Tracks;
+    public AudioClip[] Tracks;
     private bool play;
     private int track;
-    [UnityEngine.HideInInspector]
+    [HideInInspector]
     public float defaultVolume = 1f;
-    public UnityEngine.GameObject menu;
+    public GameObject menu;
     private AudioSource src;
 
 
@@ -53,11 +53,11 @@ public class AudioPlayer : MonoBehaviour
         SceneManager.sceneLoaded += SceneManager_sceneLoaded;
     }
 
-    private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+    private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode)
     {
         // Scene build index 0 plays at full volume 1 and any other scene at 0.3. LateUpdate fades
         // towards this value.
-        if (arg0.buildIndex == 0)
+        if (scene.buildIndex == 0)
         {
             src.volume = 1f;
             defaultVolume = 1f;
