@@ -79,7 +79,7 @@ public class GameController : MonoBehaviour
 	public static void SaveGame(int levelIndex = -1)
 	{
 		PlayerController player = FindObjectOfType<PlayerController>();
-		string path = System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), Application.productName);
+		string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.productName);
 
 		if (!Directory.Exists(path))
 			Directory.CreateDirectory(path);
@@ -123,7 +123,7 @@ public class GameController : MonoBehaviour
 
 	public static SaveData LoadSaveData()
 	{
-		string path = System.IO.Path.Combine(System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), Application.productName), "SaveGame.bin");
+		string path = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.productName), "SaveGame.bin");
 
 		if (File.Exists(path))
 		{
@@ -136,13 +136,13 @@ public class GameController : MonoBehaviour
 
 	public static bool IsSaveDataExists()
 	{
-		string path = System.IO.Path.Combine(System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), Application.productName), "SaveGame.bin");
+		string path = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.productName), "SaveGame.bin");
 		return File.Exists(path);
 	}
 
 	public static void DeleteSave()
 	{
-		string path = System.IO.Path.Combine(System.IO.Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), Application.productName), "SaveGame.bin");
+		string path = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.productName), "SaveGame.bin");
 		if (File.Exists(path))
 			File.Delete(path);
 	}
