@@ -80,7 +80,7 @@ public class UIAnimation : MonoBehaviour
     /// <summary>
     /// Fires after the clip is found, before the panel is moved.
     /// </summary>
-    public event EndEvent onStartPlaying;
+    public event StartEvent onStartPlaying;
     public event EndEvent onEndPlaying;
     public UIAnimationClip[] Clips;
     /// <summary>
