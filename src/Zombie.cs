@@ -405,14 +405,14 @@ public class Zombie : MonoBehaviour
                 {
                     if (!animator.GetBool("Taking Hit"))
                     {
-                        AudioClip currentClip = audioSource.clip; bool isIdle = false;
+                        AudioClip currentClip = audioSource.clip; bool isAggressiveClip = false;
                         for (int i = 0; i < aggressiveSounds.Length; i++)
                             if (aggressiveSounds[i] == currentClip)
                             {
-                                isIdle = true;
+                                isAggressiveClip = true;
                                 break;
                             }
-                        if (!isIdle)
+                        if (!isAggressiveClip)
                         {
                             int n = Random.Range(0, aggressiveSounds.Length);
                             audioSource.clip = aggressiveSounds[n];
