@@ -1,4 +1,4 @@
-// Jobs on the menus: title Start and Load, Options, Quit, Pause and Resume, music.
+// Tests of the menus: title Start and Load, Options, Quit, Pause and Resume, music.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs in play: level exit, moving and looking, weapons, pickups, doors, zombies, player death.
+// Tests of play: level exit, moving and looking, weapons, pickups, doors, zombies, player death.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;

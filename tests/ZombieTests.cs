@@ -1,4 +1,4 @@
-// Jobs with zombies and the player's death, and the damage, dismember and spawn rules.
+// Tests of zombies and the player's death, and the damage, dismember and spawn rules.
 using System.Linq;
 using UnityEngine;
 using Xunit;
